@@ -16,7 +16,8 @@ namespace DVDRipperProject
         /// </summary>
         int selectedTitle;
         /// <summary>
-        /// A position in lbLanguage, set in lbSubTitles_SelectionChanged.
+        /// A position in lbLanguage, set in lbSubTitles_SelectionChanged, which lbLanguage and
+        /// lbSubTitles both raise.
         /// </summary>
         int selectedLang;
         /// <summary>
@@ -77,7 +78,7 @@ namespace DVDRipperProject
             }
             catch (Exception)
             {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("iexplorer", "http://www.mediaconverter.example"));
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("iexplore", "http://www.mediaconverter.example"));
             }
         }
 
@@ -1144,9 +1145,8 @@ namespace DVDRipperProject
                 lbSubTitles.Items.Add(st);
             }
 
-            // Selecting the first subtitle raises lbSubTitles_SelectionChanged, which copies
-            // lbLanguage's index into selectedLang. Line 1243 therefore has to run first, so the
-            // language captured is the newly selected track 0.
+            // Selecting track 0 above has already copied it into selectedLang; selecting the
+            // first subtitle copies lbLanguage's index again.
             if (lbSubTitles.Items.Count > 0)
             {
                 lbSubTitles.SelectedIndex = 0;
@@ -1155,8 +1155,8 @@ namespace DVDRipperProject
 
         private void lbSubTitles_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // selectedLang is refreshed only here, when the subtitle selection changes. Picking
-            // another entry in lbLanguage on its own does not change it.
+            // Raised by both lbLanguage and lbSubTitles, so selectedLang follows the language the
+            // user picks.
             selectedLang = lbLanguage.SelectedIndex;
         }
 

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DVDRipperProject
+{
+    public partial class App : Application
+    {
+    }
+}
