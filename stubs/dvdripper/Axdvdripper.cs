@@ -50,7 +50,8 @@ namespace AxdvdripperLib
             public string[] Languages;
             public string[] SubTitles;
             public int Length;
-            public List<string> Vobs = new List<string>();
+            public List<FileInfo> Vobs = new List<FileInfo>();
+            public long Bytes;
         }
 
         public event _DdvdripperEvents_PlayingEventHandler Playing;
@@ -172,7 +173,8 @@ namespace AxdvdripperLib
                 string prefix = ifo.Substring(0, ifo.Length - "0.IFO".Length);
                 for (int k = 1; File.Exists(prefix + k + ".VOB"); k++)
                 {
-                    title.Vobs.Add(prefix + k + ".VOB");
+                    title.Vobs.Add(new FileInfo(prefix + k + ".VOB"));
+                    title.Bytes += title.Vobs[k - 1].Length;
                 }
                 titles.Add(title);
             }
@@ -329,35 +331,30 @@ namespace AxdvdripperLib
 
         long Offset(double at)
         {
-            long total = 0;
-            foreach (string vob in current.Vobs)
-            {
-                total += new FileInfo(vob).Length;
-            }
-            return current.Length > 0 ? (long)(total * Math.Max(0, Math.Min(at, current.Length)) / current.Length) : total;
+            return current.Length > 0 ? (long)(current.Bytes * Math.Max(0, Math.Min(at, current.Length)) / current.Length) : current.Bytes;
         }
 
         void CopyTo(long to)
         {
             long at = 0;
             byte[] buffer = new byte[65536];
-            foreach (string vob in current.Vobs)
+            foreach (FileInfo vob in current.Vobs)
             {
-                long size = new FileInfo(vob).Length;
-                if (copied < at + size && copied < to)
+                long stop = Math.Min(to, at + vob.Length);
+                if (copied < stop)
                 {
-                    using (FileStream input = File.OpenRead(vob))
+                    using (FileStream input = vob.OpenRead())
                     {
                         input.Position = copied - at;
-                        while (copied < Math.Min(to, at + size))
+                        while (copied < stop)
                         {
-                            int n = input.Read(buffer, 0, (int)Math.Min(buffer.Length, Math.Min(to, at + size) - copied));
+                            int n = input.Read(buffer, 0, (int)Math.Min(buffer.Length, stop - copied));
                             output.Write(buffer, 0, n);
                             copied += n;
                         }
                     }
                 }
-                at += size;
+                at += vob.Length;
             }
         }
 
