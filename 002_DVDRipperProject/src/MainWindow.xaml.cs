@@ -1119,7 +1119,7 @@ namespace DVDRipperProject
             lbSubTitles.Items.Clear();
 
             short i;
-            for (i = 0; i <= l; i++)
+            for (i = 0; i < l; i++)
             {
                 string s = axdvdripperr.axdvdripper.GetLanguagesName(i);
                 lbLanguage.Items.Add("Track " + i + " " + s);
@@ -1139,7 +1139,7 @@ namespace DVDRipperProject
             lbSubTitles.Items.Clear();
 
             short j;
-            for (j = 0; j <= k; j++)
+            for (j = 0; j < k; j++)
             {
                 string st = axdvdripperr.axdvdripper.GetSubTitleName(j);
                 lbSubTitles.Items.Add(st);

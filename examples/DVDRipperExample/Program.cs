@@ -28,9 +28,9 @@ namespace DVDRipperExample
                 for (short t = 1; t <= dvd.GetTitleCount(); t++)
                 {
                     Console.WriteLine("Title " + t + ": " + dvd.SetTitle(t) + " s");
-                    for (short i = 0; i <= dvd.GetLanguagesCount(); i++)
+                    for (short i = 0; i < dvd.GetLanguagesCount(); i++)
                         Console.WriteLine("  Audio " + i + " " + dvd.GetLanguagesName(i));
-                    for (short i = 0; i <= dvd.GetSubTitleCount(); i++)
+                    for (short i = 0; i < dvd.GetSubTitleCount(); i++)
                         Console.WriteLine("  Subtitle " + i + " " + dvd.GetSubTitleName(i));
                 }
 

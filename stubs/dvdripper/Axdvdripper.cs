@@ -213,9 +213,9 @@ namespace AxdvdripperLib
             return current != null ? current.Length : 0;
         }
 
-        public short GetLanguagesCount() { return (short)(current != null ? current.Languages.Length - 1 : -1); }
+        public short GetLanguagesCount() { return (short)(current != null ? current.Languages.Length : 0); }
         public string GetLanguagesName(short i) { return current.Languages[i]; }
-        public short GetSubTitleCount() { return (short)(current != null ? current.SubTitles.Length - 1 : -1); }
+        public short GetSubTitleCount() { return (short)(current != null ? current.SubTitles.Length : 0); }
         public string GetSubTitleName(short i) { return current.SubTitles[i]; }
 
         public short GetVideoCompressorCount() { return (short)videoCompressors.Length; }
