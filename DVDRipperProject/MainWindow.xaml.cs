@@ -28,7 +28,7 @@ namespace DVDRipperProject
         string valuepr = string.Empty;
         string valuep = string.Empty;
         RegistryTools _reg = new RegistryTools();
-        DVDRipperControl axdvdripperr;
+        DVDRipperControl dvdRipperControl;
 
         public MainWindow()
         {
@@ -86,8 +86,8 @@ namespace DVDRipperProject
         {
             // The control has to exist before the Load calls, because LoadAviSettings and
             // LoadWmvSettings fill their lists by querying it.
-            axdvdripperr = new DVDRipperLibrary.DVDRipperControl();
-            this.windowsFormsHost1.Child = axdvdripperr;
+            dvdRipperControl = new DVDRipperLibrary.DVDRipperControl();
+            this.windowsFormsHost1.Child = dvdRipperControl;
             tbStartTime.Text = "0";
 
             LoadCBFormat();
@@ -100,9 +100,9 @@ namespace DVDRipperProject
             LoadPSPSettings();
             LoadPreviewSettings();
 
-            axdvdripperr.axdvdripper.Playing += new AxdvdripperLib._DdvdripperEvents_PlayingEventHandler(axdvdripper_Playing);
-            axdvdripperr.axdvdripper.Ripping += new AxdvdripperLib._DdvdripperEvents_RippingEventHandler(axdvdripper_Ripping);
-            axdvdripperr.axdvdripper.RipCompleted += new EventHandler(axdvdripper_RipCompleted);
+            dvdRipperControl.axdvdripper.Playing += new AxdvdripperLib._DdvdripperEvents_PlayingEventHandler(axdvdripper_Playing);
+            dvdRipperControl.axdvdripper.Ripping += new AxdvdripperLib._DdvdripperEvents_RippingEventHandler(axdvdripper_Ripping);
+            dvdRipperControl.axdvdripper.RipCompleted += new EventHandler(axdvdripper_RipCompleted);
         }
 
         void axdvdripper_RipCompleted(object sender, EventArgs e)
@@ -151,7 +151,7 @@ namespace DVDRipperProject
             // The control is stopped before the form is touched. The form is closed only when its
             // forceclose flag is false; progressForm is cleared and the tabs re-enabled either
             // way.
-            axdvdripperr.axdvdripper.Stop();
+            dvdRipperControl.axdvdripper.Stop();
             if (progressForm != null)
             {
                 if (!progressForm.forceclose)
@@ -347,11 +347,11 @@ namespace DVDRipperProject
         private void LoadWmvSettings()
         {
             // Audio-only profiles are skipped, so the list holds only profiles with video.
-            for (short i = 0; i < axdvdripperr.axdvdripper.GetWMVProfileCount(); i++)
+            for (short i = 0; i < dvdRipperControl.axdvdripper.GetWMVProfileCount(); i++)
             {
-                if (!axdvdripperr.axdvdripper.WMVProfileIsAudioOnly(i))
+                if (!dvdRipperControl.axdvdripper.WMVProfileIsAudioOnly(i))
                 {
-                    cbWMV.Items.Add(axdvdripperr.axdvdripper.GetWMVProfileName(i));
+                    cbWMV.Items.Add(dvdRipperControl.axdvdripper.GetWMVProfileName(i));
                 }
             }
 
@@ -375,11 +375,11 @@ namespace DVDRipperProject
 
             // The default is the position of "DV Video Encoder", or 0 if no compressor has that
             // name. With duplicate names the last match wins.
-            for (short i = 0; i < axdvdripperr.axdvdripper.GetVideoCompressorCount(); i++)
+            for (short i = 0; i < dvdRipperControl.axdvdripper.GetVideoCompressorCount(); i++)
             {
-                cbAviVideoCompress.Items.Add(axdvdripperr.axdvdripper.GetVideoCompressorName(i));
+                cbAviVideoCompress.Items.Add(dvdRipperControl.axdvdripper.GetVideoCompressorName(i));
 
-                if (axdvdripperr.axdvdripper.GetVideoCompressorName(i) == "DV Video Encoder")
+                if (dvdRipperControl.axdvdripper.GetVideoCompressorName(i) == "DV Video Encoder")
                 {
                     dvc = i;
                 }
@@ -398,11 +398,11 @@ namespace DVDRipperProject
 
             // The default is the position of "MPEG Layer-3", or 0 if none matches; the last match
             // wins.
-            for (short j = 0; j < axdvdripperr.axdvdripper.GetAudioCompressorCount(); j++)
+            for (short j = 0; j < dvdRipperControl.axdvdripper.GetAudioCompressorCount(); j++)
             {
-                cbAviAudioCompress.Items.Add(axdvdripperr.axdvdripper.GetAudioCompressorName(j));
+                cbAviAudioCompress.Items.Add(dvdRipperControl.axdvdripper.GetAudioCompressorName(j));
 
-                if (axdvdripperr.axdvdripper.GetAudioCompressorName(j) == "MPEG Layer-3")
+                if (dvdRipperControl.axdvdripper.GetAudioCompressorName(j) == "MPEG Layer-3")
                 {
                     dac = j;
                 }
@@ -440,13 +440,13 @@ namespace DVDRipperProject
         {
             // Playback is stopped before the folder browser opens. An empty path returns before
             // the lists are cleared, so the current disc and its lists stay as they were.
-            axdvdripperr.axdvdripper.Stop();
+            dvdRipperControl.axdvdripper.Stop();
             string strDialogTitle = "Select DVD drive";
-            string myPath = axdvdripperr.axdvdripper.BrowseFolder(strDialogTitle);
+            string myPath = dvdRipperControl.axdvdripper.BrowseFolder(strDialogTitle);
 
             if (myPath.Length > 0)
             {
-                axdvdripperr.axdvdripper.SetDVDPath(myPath);
+                dvdRipperControl.axdvdripper.SetDVDPath(myPath);
             }
             else
             {
@@ -461,11 +461,11 @@ namespace DVDRipperProject
             // enabled below.
             if (checkBoxReadInfo.IsChecked == true)
             {
-                axdvdripperr.axdvdripper.ReadTitlesInfo();
+                dvdRipperControl.axdvdripper.ReadTitlesInfo();
 
                 short n;
 
-                n = axdvdripperr.axdvdripper.GetTitleCount();
+                n = dvdRipperControl.axdvdripper.GetTitleCount();
 
                 int i;
                 // Titles are listed as 1 to n to match the control's numbering. Selecting the
@@ -492,46 +492,46 @@ namespace DVDRipperProject
             // Changing the caption text breaks this toggle.
             if (btnPlay.Content.ToString() == "Play")
             {
-                axdvdripperr.axdvdripper.Stop();
+                dvdRipperControl.axdvdripper.Stop();
 
-                axdvdripperr.axdvdripper.SetVideoWinPopUp(checkBoxShowPreview.IsChecked == true);
-                axdvdripperr.axdvdripper.SetVideoWinCaption(tbCaption.Text);
+                dvdRipperControl.axdvdripper.SetVideoWinPopUp(checkBoxShowPreview.IsChecked == true);
+                dvdRipperControl.axdvdripper.SetVideoWinCaption(tbCaption.Text);
 
                 // Preview geometry is converted to Int16. The boxes accept only digits, so values
                 // run from 0 to 32767, and longer digit strings throw OverflowException.
-                axdvdripperr.axdvdripper.SetVideoWndPos(Convert.ToInt16(tbPreviewLeft.Text),
-                                                        Convert.ToInt16(tbPreviewTop.Text),
-                                                        Convert.ToInt16(tbPreviewWidth.Text),
-                                                        Convert.ToInt16(tbPreviewHeight.Text));
+                dvdRipperControl.axdvdripper.SetVideoWndPos(Convert.ToInt16(tbPreviewLeft.Text),
+                                                            Convert.ToInt16(tbPreviewTop.Text),
+                                                            Convert.ToInt16(tbPreviewWidth.Text),
+                                                            Convert.ToInt16(tbPreviewHeight.Text));
 
-                axdvdripperr.axdvdripper.SetVideoWinOwner(0);
-                axdvdripperr.axdvdripper.SetVideoWinStyle(1);
+                dvdRipperControl.axdvdripper.SetVideoWinOwner(0);
+                dvdRipperControl.axdvdripper.SetVideoWinStyle(1);
 
-                axdvdripperr.axdvdripper.SetTitle(Convert.ToInt16(selectedTitle));
-                axdvdripperr.axdvdripper.Language = Convert.ToInt16(selectedLang);
-                axdvdripperr.axdvdripper.UseDeinterlace = true;
+                dvdRipperControl.axdvdripper.SetTitle(Convert.ToInt16(selectedTitle));
+                dvdRipperControl.axdvdripper.Language = Convert.ToInt16(selectedLang);
+                dvdRipperControl.axdvdripper.UseDeinterlace = true;
 
                 if (cbDisableSubtitles.IsChecked == true)
                 {
                     // -1 turns subtitles off. Otherwise the list position is passed as the
                     // subtitle number; with nothing selected, SelectedIndex is -1 as well.
-                    axdvdripperr.axdvdripper.SubTitle = -1;
+                    dvdRipperControl.axdvdripper.SubTitle = -1;
                 }
                 else
                 {
-                    axdvdripperr.axdvdripper.SubTitle = (short)lbSubTitles.SelectedIndex;
+                    dvdRipperControl.axdvdripper.SubTitle = (short)lbSubTitles.SelectedIndex;
                 }
 
                 // A result of -1 counts as failure. The caption stays "Play" and the controls stay
                 // enabled.
-                short p = axdvdripperr.axdvdripper.InitControl();
+                short p = dvdRipperControl.axdvdripper.InitControl();
                 if (p == -1)
                 {
                     MessageBox.Show("Init Control Failed, make sure select the dvd first");
                 }
                 else
                 {
-                    axdvdripperr.axdvdripper.Preview(Convert.ToDouble(tbStartTime.Text), Convert.ToDouble(tbEndTime.Text));
+                    dvdRipperControl.axdvdripper.Preview(Convert.ToDouble(tbStartTime.Text), Convert.ToDouble(tbEndTime.Text));
                     btnPlay.Content = "Stop";
 
                     // While previewing, the rip settings, DVD selection and Rip are disabled. Play
@@ -542,7 +542,7 @@ namespace DVDRipperProject
             }
             else
             {
-                axdvdripperr.axdvdripper.Stop();
+                dvdRipperControl.axdvdripper.Stop();
                 btnPlay.Content = "Play";
 
                 ControlsWhenPlay(true);
@@ -1110,10 +1110,10 @@ namespace DVDRipperProject
 
             // The value SetTitle returns goes into the end-time box, so choosing a title resets
             // the end of the range. The start time is left as it is.
-            tbEndTime.Text = axdvdripperr.axdvdripper.SetTitle(n).ToString();
+            tbEndTime.Text = dvdRipperControl.axdvdripper.SetTitle(n).ToString();
 
             short l;
-            l = axdvdripperr.axdvdripper.GetLanguagesCount();
+            l = dvdRipperControl.axdvdripper.GetLanguagesCount();
 
             lbLanguage.Items.Clear();
             lbSubTitles.Items.Clear();
@@ -1121,7 +1121,7 @@ namespace DVDRipperProject
             short i;
             for (i = 0; i < l; i++)
             {
-                string s = axdvdripperr.axdvdripper.GetLanguagesName(i);
+                string s = dvdRipperControl.axdvdripper.GetLanguagesName(i);
                 lbLanguage.Items.Add("Track " + i + " " + s);
             }
 
@@ -1134,14 +1134,14 @@ namespace DVDRipperProject
                 lbLanguage.SelectedIndex = 0;
             }
 
-            short k = axdvdripperr.axdvdripper.GetSubTitleCount();
+            short k = dvdRipperControl.axdvdripper.GetSubTitleCount();
 
             lbSubTitles.Items.Clear();
 
             short j;
             for (j = 0; j < k; j++)
             {
-                string st = axdvdripperr.axdvdripper.GetSubTitleName(j);
+                string st = dvdRipperControl.axdvdripper.GetSubTitleName(j);
                 lbSubTitles.Items.Add(st);
             }
 
@@ -1162,18 +1162,18 @@ namespace DVDRipperProject
 
         private void btnRip_Click(object sender, RoutedEventArgs e)
         {
-            axdvdripperr.axdvdripper.Stop();
-            axdvdripperr.axdvdripper.SetTitle(Convert.ToInt16(selectedTitle));
-            axdvdripperr.axdvdripper.Language = Convert.ToInt16(selectedLang);
-            axdvdripperr.axdvdripper.UseDeinterlace = true;
+            dvdRipperControl.axdvdripper.Stop();
+            dvdRipperControl.axdvdripper.SetTitle(Convert.ToInt16(selectedTitle));
+            dvdRipperControl.axdvdripper.Language = Convert.ToInt16(selectedLang);
+            dvdRipperControl.axdvdripper.UseDeinterlace = true;
 
             if (cbDisableSubtitles.IsChecked == true)
             {
-                axdvdripperr.axdvdripper.SubTitle = -1;
+                dvdRipperControl.axdvdripper.SubTitle = -1;
             }
             else
             {
-                axdvdripperr.axdvdripper.SubTitle = (short)lbSubTitles.SelectedIndex;
+                dvdRipperControl.axdvdripper.SubTitle = (short)lbSubTitles.SelectedIndex;
             }
 
             string filter = string.Empty;
@@ -1182,20 +1182,20 @@ namespace DVDRipperProject
             {
                 case 0:
                     filter = "AVI File (*.avi)|*.avi||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.AVI;
-                    axdvdripperr.axdvdripper.UseAudioCompressor = true;
-                    axdvdripperr.axdvdripper.UseVideoCompressor = true;
-                    axdvdripperr.axdvdripper.AudioCompressor = (short)cbAviAudioCompress.SelectedIndex;
-                    axdvdripperr.axdvdripper.VideoCompressor = (short)cbAviVideoCompress.SelectedIndex;
-                    axdvdripperr.axdvdripper.AVIFrameRate = Convert.ToInt16(tbAviFrameRate.Text);
-                    axdvdripperr.axdvdripper.AVIHeight = Convert.ToInt16(tbAviHeight.Text);
-                    axdvdripperr.axdvdripper.AVIWidth = Convert.ToInt16(tbAviWidth.Text);
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.AVI;
+                    dvdRipperControl.axdvdripper.UseAudioCompressor = true;
+                    dvdRipperControl.axdvdripper.UseVideoCompressor = true;
+                    dvdRipperControl.axdvdripper.AudioCompressor = (short)cbAviAudioCompress.SelectedIndex;
+                    dvdRipperControl.axdvdripper.VideoCompressor = (short)cbAviVideoCompress.SelectedIndex;
+                    dvdRipperControl.axdvdripper.AVIFrameRate = Convert.ToInt16(tbAviFrameRate.Text);
+                    dvdRipperControl.axdvdripper.AVIHeight = Convert.ToInt16(tbAviHeight.Text);
+                    dvdRipperControl.axdvdripper.AVIWidth = Convert.ToInt16(tbAviWidth.Text);
 
                     break;
                 case 1:
                     filter = "WMV File (*.wmv)|*.wmv||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.WMV;
-                    axdvdripperr.axdvdripper.WMVProfile = (short)cbWMV.SelectedIndex;
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.WMV;
+                    dvdRipperControl.axdvdripper.WMVProfile = (short)cbWMV.SelectedIndex;
 
                     break;
                 case 2:
@@ -1204,7 +1204,7 @@ namespace DVDRipperProject
                     // the eight MPEG types in cbMpegType's order, starting at value 2. For
                     // example, index 4 (DVD PAL) gives (MYOUTPUT)6. Reordering or inserting items
                     // in LoadMpegSettings changes which output type is requested.
-                    axdvdripperr.axdvdripper.OutputType = (MYOUTPUT)(cbMpegType.SelectedIndex + 2);
+                    dvdRipperControl.axdvdripper.OutputType = (MYOUTPUT)(cbMpegType.SelectedIndex + 2);
 
                     // Only MPEG1 and MPEG2 take the custom fields; the VCD, SVCD and DVD presets
                     // leave these properties unset. These are the same indices that
@@ -1213,39 +1213,39 @@ namespace DVDRipperProject
                     {
                         // Frame rate and audio sample rate come from the combo boxes' text, not
                         // their index, so those item strings must stay parseable numbers.
-                        axdvdripperr.axdvdripper.MPEGFrameRate = Convert.ToDouble(cbMpegFrameRate.Text);
+                        dvdRipperControl.axdvdripper.MPEGFrameRate = Convert.ToDouble(cbMpegFrameRate.Text);
                         // Bitrates pass the LostFocus check as doubles but are converted to Int32
                         // here. A value above 2147483647 throws OverflowException at rip time.
-                        axdvdripperr.axdvdripper.MPEGAudioBitrate = Convert.ToInt32(tbMpegAudioBitrate.Text);
-                        axdvdripperr.axdvdripper.MPEGAudioChannels = Convert.ToInt16(tbMpegAudioChanells.Text);
-                        axdvdripperr.axdvdripper.MPEGAudioSampleRate = Convert.ToInt32(cbMPEGAudioRate.Text);
-                        axdvdripperr.axdvdripper.MPEGVideoBitrate = Convert.ToInt32(tbMpegVideoBitrate.Text);
-                        axdvdripperr.axdvdripper.MPEGWidth = Convert.ToInt16(tbMpegWigth.Text);
-                        axdvdripperr.axdvdripper.MPEGHeight = Convert.ToInt16(tbMpegHeight.Text);
+                        dvdRipperControl.axdvdripper.MPEGAudioBitrate = Convert.ToInt32(tbMpegAudioBitrate.Text);
+                        dvdRipperControl.axdvdripper.MPEGAudioChannels = Convert.ToInt16(tbMpegAudioChanells.Text);
+                        dvdRipperControl.axdvdripper.MPEGAudioSampleRate = Convert.ToInt32(cbMPEGAudioRate.Text);
+                        dvdRipperControl.axdvdripper.MPEGVideoBitrate = Convert.ToInt32(tbMpegVideoBitrate.Text);
+                        dvdRipperControl.axdvdripper.MPEGWidth = Convert.ToInt16(tbMpegWigth.Text);
+                        dvdRipperControl.axdvdripper.MPEGHeight = Convert.ToInt16(tbMpegHeight.Text);
                     }
 
                     break;
                 case 3:
                     filter = "FLV File (*.flv)|*.flv||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.FLV;
-                    axdvdripperr.axdvdripper.FLVAudioBitrate = Convert.ToInt32(tbFlbAudioBitrate.Text);
-                    axdvdripperr.axdvdripper.FLVAudioChannels = Convert.ToInt16(tbFlvAudioChannels.Text);
-                    axdvdripperr.axdvdripper.FLVAudioSampleRate = Convert.ToInt32(tbFlvAudioRate.Text);
-                    axdvdripperr.axdvdripper.FLVVideoBitrate = Convert.ToInt32(tbFlvVideoBitrate.Text);
-                    axdvdripperr.axdvdripper.FLVHeight = Convert.ToInt16(tbFlvHeight.Text);
-                    axdvdripperr.axdvdripper.FLVWidth = Convert.ToInt16(tbFlvWidth.Text);
-                    axdvdripperr.axdvdripper.FLVFrameRate = Convert.ToInt16(tbFlvFrameRate.Text);
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.FLV;
+                    dvdRipperControl.axdvdripper.FLVAudioBitrate = Convert.ToInt32(tbFlbAudioBitrate.Text);
+                    dvdRipperControl.axdvdripper.FLVAudioChannels = Convert.ToInt16(tbFlvAudioChannels.Text);
+                    dvdRipperControl.axdvdripper.FLVAudioSampleRate = Convert.ToInt32(tbFlvAudioRate.Text);
+                    dvdRipperControl.axdvdripper.FLVVideoBitrate = Convert.ToInt32(tbFlvVideoBitrate.Text);
+                    dvdRipperControl.axdvdripper.FLVHeight = Convert.ToInt16(tbFlvHeight.Text);
+                    dvdRipperControl.axdvdripper.FLVWidth = Convert.ToInt16(tbFlvWidth.Text);
+                    dvdRipperControl.axdvdripper.FLVFrameRate = Convert.ToInt16(tbFlvFrameRate.Text);
                     
                     break;
                 case 4:
                     filter = "3GP File (*.3gp)|*.3gp||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.GPP3;
-                    axdvdripperr.axdvdripper.Video3GPVideoCodec = (short)cb3GPVideoCodec.SelectedIndex;
-                    axdvdripperr.axdvdripper.Video3GPAudioCodec = (short)cb3GPAudioCodec.SelectedIndex;
-                    axdvdripperr.axdvdripper.Video3GPVideoBitrate = Convert.ToInt32(tb3GPVideoBitrate.Text);
-                    axdvdripperr.axdvdripper.Video3GPAudioSampleRate = Convert.ToInt32(tb3GPAudioSampleRate.Text);
-                    axdvdripperr.axdvdripper.Video3GPHeight = Convert.ToInt16(tb3GPheight.Text);
-                    axdvdripperr.axdvdripper.Video3GPWidth = Convert.ToInt16(tb3GPwidth.Text);
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.GPP3;
+                    dvdRipperControl.axdvdripper.Video3GPVideoCodec = (short)cb3GPVideoCodec.SelectedIndex;
+                    dvdRipperControl.axdvdripper.Video3GPAudioCodec = (short)cb3GPAudioCodec.SelectedIndex;
+                    dvdRipperControl.axdvdripper.Video3GPVideoBitrate = Convert.ToInt32(tb3GPVideoBitrate.Text);
+                    dvdRipperControl.axdvdripper.Video3GPAudioSampleRate = Convert.ToInt32(tb3GPAudioSampleRate.Text);
+                    dvdRipperControl.axdvdripper.Video3GPHeight = Convert.ToInt16(tb3GPheight.Text);
+                    dvdRipperControl.axdvdripper.Video3GPWidth = Convert.ToInt16(tb3GPwidth.Text);
                     
                     break;
                 case 5:
@@ -1253,25 +1253,25 @@ namespace DVDRipperProject
                     // PSP and MP4 share the control's MP4 properties, and only OutputType tells
                     // them apart. Frame rate, channels and sample rate from the MP4 tab are not
                     // set in this case.
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.PSP;
-                    axdvdripperr.axdvdripper.MP4Codec = (short)cbPSPVideoCodec.SelectedIndex;
-                    axdvdripperr.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbPSPVideoBitrate.Text);
-                    axdvdripperr.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbPSPAudioBitrate.Text);
-                    axdvdripperr.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbPSPHeight.Text));
-                    axdvdripperr.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbPSPWidth.Text));
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.PSP;
+                    dvdRipperControl.axdvdripper.MP4Codec = (short)cbPSPVideoCodec.SelectedIndex;
+                    dvdRipperControl.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbPSPVideoBitrate.Text);
+                    dvdRipperControl.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbPSPAudioBitrate.Text);
+                    dvdRipperControl.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbPSPHeight.Text));
+                    dvdRipperControl.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbPSPWidth.Text));
 
                     break;
                 case 6:
                     filter = "MP4 File (*.mp4)|*.mp4||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.MP4;
-                    axdvdripperr.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbMP4Width.Text));
-                    axdvdripperr.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbMP4Height.Text));
-                    axdvdripperr.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbMP4VideoBitrate.Text);
-                    axdvdripperr.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbMP4AudioBitrate.Text);
-                    axdvdripperr.axdvdripper.MP4Framerate = (Int16)(Convert.ToInt16(tbMP4FrameRate.Text));
-                    axdvdripperr.axdvdripper.MP4AudioChannels = (Int16)(Convert.ToInt16(tbMP4AudioChannels.Text));
-                    axdvdripperr.axdvdripper.MP4AudioSampleRate = Convert.ToInt32(tbMP4AudioSampleRate.Text);
-                    axdvdripperr.axdvdripper.MP4Codec = (short)cbMP4Codec.SelectedIndex;
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.MP4;
+                    dvdRipperControl.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbMP4Width.Text));
+                    dvdRipperControl.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbMP4Height.Text));
+                    dvdRipperControl.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbMP4VideoBitrate.Text);
+                    dvdRipperControl.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbMP4AudioBitrate.Text);
+                    dvdRipperControl.axdvdripper.MP4Framerate = (Int16)(Convert.ToInt16(tbMP4FrameRate.Text));
+                    dvdRipperControl.axdvdripper.MP4AudioChannels = (Int16)(Convert.ToInt16(tbMP4AudioChannels.Text));
+                    dvdRipperControl.axdvdripper.MP4AudioSampleRate = Convert.ToInt32(tbMP4AudioSampleRate.Text);
+                    dvdRipperControl.axdvdripper.MP4Codec = (short)cbMP4Codec.SelectedIndex;
 
                     // The dialog is modal. Its text boxes are read after it closes, whichever way
                     // it was closed, and copied into the MP4 tag properties.
@@ -1279,11 +1279,11 @@ namespace DVDRipperProject
                     mp4.Activate();
                     mp4.ShowDialog();
 
-                    axdvdripperr.axdvdripper.MP4Title = mp4.tbMP4Title.Text;
-                    axdvdripperr.axdvdripper.MP4Author = mp4.tbMP4Author.Text;
-                    axdvdripperr.axdvdripper.MP4Comment = mp4.tbMP4Comment.Text;
-                    axdvdripperr.axdvdripper.MP4Copyright = mp4.tbMP4Copy.Text;
-                    axdvdripperr.axdvdripper.MP4Album = mp4.tbMP4Album.Text;
+                    dvdRipperControl.axdvdripper.MP4Title = mp4.tbMP4Title.Text;
+                    dvdRipperControl.axdvdripper.MP4Author = mp4.tbMP4Author.Text;
+                    dvdRipperControl.axdvdripper.MP4Comment = mp4.tbMP4Comment.Text;
+                    dvdRipperControl.axdvdripper.MP4Copyright = mp4.tbMP4Copy.Text;
+                    dvdRipperControl.axdvdripper.MP4Album = mp4.tbMP4Album.Text;
 
                     mp4 = null;
                     break;
@@ -1291,21 +1291,21 @@ namespace DVDRipperProject
                 // entries. It repeats the AVI case.
                 default:
                     filter = "AVI File (*.avi)|*.avi||";
-                    axdvdripperr.axdvdripper.OutputType = MYOUTPUT.AVI;
-                    axdvdripperr.axdvdripper.UseAudioCompressor = true;
-                    axdvdripperr.axdvdripper.UseVideoCompressor = true;
-                    axdvdripperr.axdvdripper.AudioCompressor = (short)cbAviAudioCompress.SelectedIndex;
-                    axdvdripperr.axdvdripper.VideoCompressor = (short)cbAviVideoCompress.SelectedIndex;
-                    axdvdripperr.axdvdripper.AVIFrameRate = Convert.ToInt16(tbAviFrameRate.Text);
-                    axdvdripperr.axdvdripper.AVIHeight = Convert.ToInt16(tbAviHeight.Text);
-                    axdvdripperr.axdvdripper.AVIWidth = Convert.ToInt16(tbAviWidth.Text);
+                    dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.AVI;
+                    dvdRipperControl.axdvdripper.UseAudioCompressor = true;
+                    dvdRipperControl.axdvdripper.UseVideoCompressor = true;
+                    dvdRipperControl.axdvdripper.AudioCompressor = (short)cbAviAudioCompress.SelectedIndex;
+                    dvdRipperControl.axdvdripper.VideoCompressor = (short)cbAviVideoCompress.SelectedIndex;
+                    dvdRipperControl.axdvdripper.AVIFrameRate = Convert.ToInt16(tbAviFrameRate.Text);
+                    dvdRipperControl.axdvdripper.AVIHeight = Convert.ToInt16(tbAviHeight.Text);
+                    dvdRipperControl.axdvdripper.AVIWidth = Convert.ToInt16(tbAviWidth.Text);
 
                     break;
             }
 
             // Runs after every output property above is set, and before the save dialog, so it
             // also runs when that dialog is then cancelled.
-            axdvdripperr.axdvdripper.InitControl();
+            dvdRipperControl.axdvdripper.InitControl();
 
             // Configure save file dialog box
             System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog();
@@ -1317,9 +1317,9 @@ namespace DVDRipperProject
                 // A return of 1 disables the tabs until axdvdripper_RipCompleted or
                 // btnCancel_Click re-enables them. 0 and any unlisted code do nothing. -1, -2 and
                 // -3 show an error box.
-                short inter = axdvdripperr.axdvdripper.StartRip(Convert.ToDouble(tbStartTime.Text),
-                                                                Convert.ToDouble(tbEndTime.Text),
-                                                                dlg.FileName);
+                short inter = dvdRipperControl.axdvdripper.StartRip(Convert.ToDouble(tbStartTime.Text),
+                                                                    Convert.ToDouble(tbEndTime.Text),
+                                                                    dlg.FileName);
 
                 switch (inter)
                 {
