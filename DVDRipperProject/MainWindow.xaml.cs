@@ -25,8 +25,6 @@ namespace DVDRipperProject
         /// and completion or Cancel clears it.
         /// </summary>
         ProgressForm progressForm;
-        string valuepr = string.Empty;
-        string valuep = string.Empty;
         RegistryTools _reg = new RegistryTools();
         DVDRipperControl dvdRipperControl;
 
@@ -63,8 +61,7 @@ namespace DVDRipperProject
                 // The range spans the whole document, so loading replaces any existing content
                 // rather than adding to it.
                 TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
-                string rtfValue = DataFormats.Rtf;
-                range.Load(fs, rtfValue);
+                range.Load(fs, DataFormats.Rtf);
             }
         }
 
@@ -130,7 +127,6 @@ namespace DVDRipperProject
                 // as 15.
                 progressForm.progressBar1.Maximum = Convert.ToDouble(tbEndTime.Text) - Convert.ToDouble(tbStartTime.Text);
                 progressForm.btnCancel.Click += new RoutedEventHandler(btnCancel_Click);
-                valuep = e.iPos.ToString();
 
                 // progressForm is assigned, sized and wired to Cancel before ShowDialog, because
                 // ShowDialog does not return until the form closes. Ripping events that arrive
@@ -139,7 +135,6 @@ namespace DVDRipperProject
             }
             else
             {
-                valuepr = e.iPos.ToString();
                 // Subtracting the start time makes the value relative to the range, matching the
                 // Maximum set when the form was created.
                 progressForm.progressBar1.Value = e.iPos - Convert.ToDouble(tbStartTime.Text);
@@ -441,8 +436,7 @@ namespace DVDRipperProject
             // Playback is stopped before the folder browser opens. An empty path returns before
             // the lists are cleared, so the current disc and its lists stay as they were.
             dvdRipperControl.axdvdripper.Stop();
-            string strDialogTitle = "Select DVD drive";
-            string myPath = dvdRipperControl.axdvdripper.BrowseFolder(strDialogTitle);
+            string myPath = dvdRipperControl.axdvdripper.BrowseFolder("Select DVD drive");
 
             if (myPath.Length > 0)
             {
@@ -1257,19 +1251,19 @@ namespace DVDRipperProject
                     dvdRipperControl.axdvdripper.MP4Codec = (short)cbPSPVideoCodec.SelectedIndex;
                     dvdRipperControl.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbPSPVideoBitrate.Text);
                     dvdRipperControl.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbPSPAudioBitrate.Text);
-                    dvdRipperControl.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbPSPHeight.Text));
-                    dvdRipperControl.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbPSPWidth.Text));
+                    dvdRipperControl.axdvdripper.MP4Height = Convert.ToInt16(tbPSPHeight.Text);
+                    dvdRipperControl.axdvdripper.MP4Width = Convert.ToInt16(tbPSPWidth.Text);
 
                     break;
                 case 6:
                     filter = "MP4 File (*.mp4)|*.mp4||";
                     dvdRipperControl.axdvdripper.OutputType = MYOUTPUT.MP4;
-                    dvdRipperControl.axdvdripper.MP4Width = (Int16)(Convert.ToInt16(tbMP4Width.Text));
-                    dvdRipperControl.axdvdripper.MP4Height = (Int16)(Convert.ToInt16(tbMP4Height.Text));
+                    dvdRipperControl.axdvdripper.MP4Width = Convert.ToInt16(tbMP4Width.Text);
+                    dvdRipperControl.axdvdripper.MP4Height = Convert.ToInt16(tbMP4Height.Text);
                     dvdRipperControl.axdvdripper.MP4VideoBitrate = Convert.ToInt32(tbMP4VideoBitrate.Text);
                     dvdRipperControl.axdvdripper.MP4AudioBitrate = Convert.ToInt32(tbMP4AudioBitrate.Text);
-                    dvdRipperControl.axdvdripper.MP4Framerate = (Int16)(Convert.ToInt16(tbMP4FrameRate.Text));
-                    dvdRipperControl.axdvdripper.MP4AudioChannels = (Int16)(Convert.ToInt16(tbMP4AudioChannels.Text));
+                    dvdRipperControl.axdvdripper.MP4Framerate = Convert.ToInt16(tbMP4FrameRate.Text);
+                    dvdRipperControl.axdvdripper.MP4AudioChannels = Convert.ToInt16(tbMP4AudioChannels.Text);
                     dvdRipperControl.axdvdripper.MP4AudioSampleRate = Convert.ToInt32(tbMP4AudioSampleRate.Text);
                     dvdRipperControl.axdvdripper.MP4Codec = (short)cbMP4Codec.SelectedIndex;
 
