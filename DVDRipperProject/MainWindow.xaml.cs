@@ -518,8 +518,8 @@ namespace DVDRipperProject
 
                 // A result of -1 counts as failure. The caption stays "Play" and the controls stay
                 // enabled.
-                short p = dvdRipperControl.axdvdripper.InitControl();
-                if (p == -1)
+                short result = dvdRipperControl.axdvdripper.InitControl();
+                if (result == -1)
                 {
                     MessageBox.Show("Init Control Failed, make sure select the dvd first");
                 }
@@ -1311,11 +1311,11 @@ namespace DVDRipperProject
                 // A return of 1 disables the tabs until axdvdripper_RipCompleted or
                 // btnCancel_Click re-enables them. 0 and any unlisted code do nothing. -1, -2 and
                 // -3 show an error box.
-                short inter = dvdRipperControl.axdvdripper.StartRip(Convert.ToDouble(tbStartTime.Text),
-                                                                    Convert.ToDouble(tbEndTime.Text),
-                                                                    dlg.FileName);
+                short result = dvdRipperControl.axdvdripper.StartRip(Convert.ToDouble(tbStartTime.Text),
+                                                                     Convert.ToDouble(tbEndTime.Text),
+                                                                     dlg.FileName);
 
-                switch (inter)
+                switch (result)
                 {
                     case 0:
                         break;
@@ -1355,15 +1355,15 @@ namespace DVDRipperProject
             _reg.Write("MpegType", cbMpegType.SelectedIndex);
         }
 
-        private void ActiveMpegSettings(bool p)
+        private void ActiveMpegSettings(bool isEnable)
         {
-            cbMpegFrameRate.IsEnabled = p;
-            cbMPEGAudioRate.IsEnabled = p;
-            tbMpegAudioBitrate.IsEnabled = p;
-            tbMpegAudioChanells.IsEnabled = p;
-            tbMpegHeight.IsEnabled = p;
-            tbMpegVideoBitrate.IsEnabled = p;
-            tbMpegWigth.IsEnabled = p;
+            cbMpegFrameRate.IsEnabled = isEnable;
+            cbMPEGAudioRate.IsEnabled = isEnable;
+            tbMpegAudioBitrate.IsEnabled = isEnable;
+            tbMpegAudioChanells.IsEnabled = isEnable;
+            tbMpegHeight.IsEnabled = isEnable;
+            tbMpegVideoBitrate.IsEnabled = isEnable;
+            tbMpegWigth.IsEnabled = isEnable;
         }
 
         private void Window_Activated(object sender, EventArgs e)
